@@ -457,8 +457,8 @@ public class LobbyMenu : Menu
         connectedLobbyName.text = "Name: " + gameLobby.ConnectedLobby.Name;
 
         //Update the players in the lobby.
-        List<Player> playersInLobby = gameLobby.ConnectedLobby.Players;
-        foreach (Player player in playersInLobby)
+        List<Unity.Services.Lobbies.Models.Player> playersInLobby = gameLobby.ConnectedLobby.Players;
+        foreach (Unity.Services.Lobbies.Models.Player player in playersInLobby)
         {
             if (player.Data == null || !player.Data.ContainsKey(gameLobby.PlayerNameKey) || !player.Data.ContainsKey(gameLobby.PlayersNetworkIdKey)) { continue; }//Skip players that don't have the expected player data.
 
