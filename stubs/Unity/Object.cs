@@ -37,7 +37,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if ((field.IsPublic || field.IsDefined(typeof(SerializeField))))
+                        if (field.IsPublic || field.IsDefined(typeof(SerializeField)))
                         {
                             object value = field.GetValue(pair.Key);
                             field.SetValue(pair.Value, value is Object o && map.TryGetValue(o, out Object mapped) ? mapped : value);
