@@ -57,7 +57,7 @@ namespace UnityEngine
     /// <summary>Kept in the JSON file at FilePath, written on every change.</summary>
     public static class PlayerPrefs
     {
-        public static string FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CrossAndCircle", "PlayerPrefs.json");
+        public static string FilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "CrossAndCircle", "PlayerPrefs.json");
         private static Dictionary<string, string> Load() => File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
         public static bool HasKey(string key) => Load().ContainsKey(key);
         public static float GetFloat(string key) => float.Parse(Load()[key], CultureInfo.InvariantCulture);
