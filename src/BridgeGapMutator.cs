@@ -74,7 +74,7 @@ namespace MutatorNamespace
             }
 
             base.GenerateCounters();
-            SpawnCounter(bridgeGapCounterPrefab);
+            gameManager.PlaceCounter(bridgeGapCounterPrefab, RandomFreeTile().Index);
         }
 
         protected override void Awake()

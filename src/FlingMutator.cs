@@ -81,7 +81,7 @@ namespace MutatorNamespace
             }
 
             base.GenerateCounters();
-            SpawnCounter(flingCounterPrefab);
+            gameManager.PlaceCounter(flingCounterPrefab, RandomFreeTile().Index);
         }
 
         protected override void Awake()

@@ -106,21 +106,6 @@ namespace MutatorNamespace
             }
         }
 
-        /// <summary>
-        /// Spawns one of the mutator's pickups on a free tile.
-        /// </summary>
-        /// <param name="counterPrefab">The pickup to spawn.</param>
-        protected void SpawnCounter(GameObject counterPrefab)
-        {
-            Cell tile = RandomFreeTile();
-            Counter counter = Instantiate(counterPrefab, tile.transform.position + Vector3.back, Quaternion.identity).GetComponent<Counter>();
-            if (MatchmakingSystem.IsHostClient)
-            {
-                counter.GetComponent<NetworkObject>().Spawn(true);
-            }
-            counter.AssignToTile(tile.Index);
-        }
-
         protected Cell RandomFreeTile()
         {
             Cell[] freeTiles = System.Array.FindAll(gameManager.Cells, cell => !cell.Counter);

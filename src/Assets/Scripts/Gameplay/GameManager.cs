@@ -69,7 +69,7 @@ public class GameManager : NetworkBehaviour
 		turnInProgress = true;
 		if (placeCounter)
 		{
-			PlaceCounter(tileIndex);
+			PlaceCounter(WhoseTurnIsIt == cross ? crossCounterPrefab : circleCounterPrefab, tileIndex).Owner = WhoseTurnIsIt;
 		}
 
 		solutions.CalculateScores(tile, true);
@@ -98,6 +98,22 @@ public class GameManager : NetworkBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Spawns a counter, a player's or a pickup, onto a tile.
+	/// </summary>
+	/// <param name="counterPrefab">The counter to spawn.</param>
+	/// <param name="tileIndex">The index of the tile.</param>
+	public Counter PlaceCounter(GameObject counterPrefab, int tileIndex)
+	{
+		Counter counter = Instantiate(counterPrefab, Cells[tileIndex].transform.position + Vector3.back, Quaternion.identity).GetComponent<Counter>();
+		if (MatchmakingSystem.IsHostClient)
+		{
+			counter.GetComponent<NetworkObject>().Spawn(true);
+		}
+		counter.AssignToTile(tileIndex);
+		return counter;
+	}
+
 	/* ---------- UTILITY ---------- */
 	private void Awake()
 	{
@@ -118,18 +134,6 @@ public class GameManager : NetworkBehaviour
 
 		WhoseTurnIsIt = cross;
 		ChosenPlayer = MatchmakingSystem.IsJoiningClient ? circle : cross;
-	}
-
-	private void PlaceCounter(int tileIndex)
-	{
-		Counter counter = Instantiate(WhoseTurnIsIt == cross ? crossCounterPrefab : circleCounterPrefab,
-			Cells[tileIndex].transform.position + Vector3.back, Quaternion.identity).GetComponent<Counter>();
-		if (MatchmakingSystem.IsHostClient)
-		{
-			counter.GetComponent<NetworkObject>().Spawn(true);
-		}
-		counter.Owner = WhoseTurnIsIt;
-		counter.AssignToTile(tileIndex);
 	}
 
 	/// <summary>
