@@ -152,7 +152,8 @@ public static class Host
     private static string Show()
     {
         var text = new StringBuilder();
-        foreach (Transform root in Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.parent == null))
+        // UI is drawn only under a Canvas.
+        foreach (Transform root in Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Where(t => t.parent == null && t.GetComponent<Canvas>()))
         {
             Describe(root, 0, text);
         }

@@ -45,6 +45,7 @@ public class LobbyTests : GameTest
     {
         Do("click Create Lobby");
         Assert.Equal("Cannot create a lobby without a name.", Text("Message"));
+        Assert.Contains("Message: Cannot create a lobby without a name.", Host.Execute("show"));
         Do("type Lobby Name Alpha", "click Create Lobby", "type Host Password seven77", "click Confirm Host");
         Assert.Equal("The password is too short. The minimum length is: 8 characters.", Text("Message"));
         Assert.Null(GameLobby.Singleton.ConnectedLobby);
