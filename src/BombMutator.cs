@@ -10,12 +10,12 @@ namespace MutatorNamespace
     {
         /* ---------- IMPLEMENT FROM THE INTERFACE ---------- */
         // Variables
-        private const MutatorNamespace.Mutator.InteractiveTypes interactiveType= MutatorNamespace.Mutator.InteractiveTypes.BombMutator;
-        public MutatorNamespace.Mutator.InteractiveTypes InteractiveType
+        private const InteractiveTypes interactiveType = InteractiveTypes.BombMutator;
+        public InteractiveTypes InteractiveType
         {
             get
             {
-                return InteractiveTypes.BombMutator;
+                return interactiveType;
             }
             set
             {
@@ -125,7 +125,7 @@ namespace MutatorNamespace
         {
             Player player = MatchmakingSystem.IsOnline ? gameManager.ChosenPlayer : gameManager.WhoseTurnIsIt;
             // Make sure to only highlight valid placement spaces if the mutator is selected.
-            if (!player.CanBomb || (player.SelectedPowerUp != null && player.SelectedPowerUp.InteractiveType != MutatorNamespace.Mutator.InteractiveTypes.BombMutator))
+            if (!player.CanBomb || (player.SelectedPowerUp != null && player.SelectedPowerUp.InteractiveType != InteractiveTypes.BombMutator))
             {
                 return;
             }
@@ -223,10 +223,10 @@ namespace MutatorNamespace
             List<Cell> destroyCounterTiles = new List<Cell>
             {
                 gameManager.Cells[centralTileIndex],
-                gameManager.Cells[centralTileIndex].GetComponent<Cell>().Up.cell,
-                gameManager.Cells[centralTileIndex].GetComponent<Cell>().Left.cell,
-                gameManager.Cells[centralTileIndex].GetComponent<Cell>().Down.cell,
-                gameManager.Cells[centralTileIndex].GetComponent<Cell>().Right.cell
+                gameManager.Cells[centralTileIndex].Up.cell,
+                gameManager.Cells[centralTileIndex].Left.cell,
+                gameManager.Cells[centralTileIndex].Down.cell,
+                gameManager.Cells[centralTileIndex].Right.cell
             };
 
             foreach (Cell cell in destroyCounterTiles)

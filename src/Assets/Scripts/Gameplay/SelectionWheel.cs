@@ -6,11 +6,11 @@ using UnityEngine.UI;
 
 public class SelectionWheel : Unity.Netcode.NetworkBehaviour
 {
-	private Dictionary<int, MutatorNamespace.IInteractiveMutator> options = new Dictionary<int, IInteractiveMutator>();
+	private Dictionary<int, IInteractiveMutator> options = new Dictionary<int, IInteractiveMutator>();
 	private EventSystem eventSystem = null;
 	private GraphicRaycaster graphicRaycaster = null;
 	private PointerEventData pointerEventData = null;
-	private MutatorNamespace.IInteractiveMutator selectedOption;
+	private IInteractiveMutator selectedOption;
 	private SelectionWheelOption[] selectionWheelOptions = new SelectionWheelOption[3];
 	[SerializeField]
 	private Image backImage = null;
@@ -18,7 +18,7 @@ public class SelectionWheel : Unity.Netcode.NetworkBehaviour
 	private MutatorManager mutatorManager = null; 
 	private CursorScript cursorScript = null;
 
-	public void AddOption(MutatorNamespace.IInteractiveMutator option)
+	public void AddOption(IInteractiveMutator option)
 	{
 		if (!options.ContainsValue(option))
 		{

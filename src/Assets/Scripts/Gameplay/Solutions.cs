@@ -57,10 +57,10 @@ public class Solutions : NetworkBehaviour
 
 		Cell.AdjacentCell[] searchDirections = new Cell.AdjacentCell[4]
 		{
-			tile.GetComponent<Cell>().UpLeft,
-			tile.GetComponent<Cell>().Up,
-			tile.GetComponent<Cell>().UpRight,
-			tile.GetComponent<Cell>().Left
+			tile.UpLeft,
+			tile.Up,
+			tile.UpRight,
+			tile.Left
 		};
 		List<int> newScoringIndexes = new List<int>();
 		ScoringMoveType scoreType = ScoringMoveType.NoScore;
