@@ -144,15 +144,15 @@ public class SelectionWheel : Unity.Netcode.NetworkBehaviour
 		UpdateOption(powerUpIndex, collected);
 	}
 
-	private void UpdateOption(int optionInex, bool selectable)
+	private void UpdateOption(int optionIndex, bool selectable)
 	{
-		if (selectionWheelOptions[optionInex] == null || selectionWheelOptions[optionInex].Button == null || selectionWheelOptions[optionInex].Icon == null)
+		if (selectionWheelOptions[optionIndex] == null || selectionWheelOptions[optionIndex].Button == null || selectionWheelOptions[optionIndex].Icon == null)
 		{
 			return;
 		}
 
-		selectionWheelOptions[optionInex].Button.interactable = selectable;
-		selectionWheelOptions[optionInex].Icon.color = selectable ? Color.white : Color.black;
+		selectionWheelOptions[optionIndex].Button.interactable = selectable;
+		selectionWheelOptions[optionIndex].Icon.color = selectable ? Color.white : Color.black;
 	}
 
 	private void ChangeSelectedOption(int optionIndex)

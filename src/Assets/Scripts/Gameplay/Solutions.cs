@@ -67,9 +67,9 @@ public class Solutions : NetworkBehaviour
 		int positiveScoreStreak = -1;
 		int negativeScoreStreak = -1;
 
-		foreach (Cell.AdjacentCell id in searchDirections)
+		foreach (Cell.AdjacentCell adjacentCell in searchDirections)
 		{
-			CalculateScoresResolveOutcome(id.id, gameManager.Cells[tile.Index].Counter.tag, out scoreType, ref positiveScoreStreak, Player.LastScorer);
+			CalculateScoresResolveOutcome(adjacentCell.id, gameManager.Cells[tile.Index].Counter.tag, out scoreType, ref positiveScoreStreak, Player.LastScorer);
 			if (scoreType == ScoringMoveType.ScoringLine)
 			{
 				lineScored = true;
@@ -81,7 +81,7 @@ public class Solutions : NetworkBehaviour
 				continue;
 			}
 
-			CalculateScoresResolveOutcome(id.id, gameManager.Cells[tile.Index].Counter.tag == crossTag ? circleTag : crossTag, out scoreType, ref negativeScoreStreak, Player.LastBlocker);
+			CalculateScoresResolveOutcome(adjacentCell.id, gameManager.Cells[tile.Index].Counter.tag == crossTag ? circleTag : crossTag, out scoreType, ref negativeScoreStreak, Player.LastBlocker);
 			if (scoreType == ScoringMoveType.BlockedLine)
 			{
 				pointsScored = true;

@@ -131,7 +131,7 @@ public class LobbyMenu : Menu
         if (!callbacksRegisteredWithEvents)
         {
             gameLobby.SubscribeToClientDisconnected(DisconnectCallback);
-            gameLobby.SubscribeToClientDisconnected(ClearlobbyDetails);
+            gameLobby.SubscribeToClientDisconnected(ClearLobbyDetails);
             gameLobby.SubscribeToAnotherClientDisconnected(AnotherClientDisconnected);
 
             callbacksRegisteredWithEvents = true;
@@ -543,7 +543,7 @@ public class LobbyMenu : Menu
         if (playerIndex < playerDetails.Length && playerDetails[playerIndex] != null) { playerDetails[playerIndex].SetActive(false); }
     }
 
-    void ClearlobbyDetails(ulong clientsNetworkID)
+    void ClearLobbyDetails(ulong clientsNetworkID)
     {
         lobbyTextInputField.text = "";
         connectedLobbyName.text = "";
